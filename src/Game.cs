@@ -96,7 +96,7 @@ public class Game : MonoBehaviour, IBoard
 			sprite,
 			"Exit or Resuffle",
 			"No valid move, choose Yes to reshuffle and No to Exit",
-			() => reshuffle(),
+			() => { reshuffle(); diedGame(); },
 			() => HomeSceneLoader(),
 			null,
 			null,
@@ -727,6 +727,7 @@ public class Game : MonoBehaviour, IBoard
 					tempPai.SetPaiType(p.GetPaiType());
 					p.SetPaiType(type);
 				}
+				diedGame();
 			}
 			else
 			{
@@ -831,6 +832,7 @@ public class Game : MonoBehaviour, IBoard
 					tempPai.SetPaiType(p.GetPaiType());
 					p.SetPaiType(type);
 				}
+				diedGame();
 			}
 			else
 			{
