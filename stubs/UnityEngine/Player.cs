@@ -48,7 +48,9 @@ namespace UnityEngine
 			double now = clock.Elapsed.TotalSeconds;
 			Time.deltaTime = (float)(now - lastFrame);
 			lastFrame = now;
-			foreach (MonoBehaviour behaviour in Behaviours(objects.ToArray()))
+			// Behaviours made during this frame's Start calls start and update on the next frame.
+			List<MonoBehaviour> live = Behaviours(objects.ToArray());
+			foreach (MonoBehaviour behaviour in live)
 			{
 				if (!behaviour.started)
 				{
@@ -56,12 +58,9 @@ namespace UnityEngine
 					Call(behaviour, "Start");
 				}
 			}
-			foreach (MonoBehaviour behaviour in Behaviours(objects.ToArray()))
+			foreach (MonoBehaviour behaviour in live)
 			{
-				if (behaviour.started)
-				{
-					Call(behaviour, "Update");
-				}
+				Call(behaviour, "Update");
 			}
 			foreach (IEnumerator routine in coroutines.ToArray())
 			{
