@@ -164,6 +164,7 @@ public class Game : MonoBehaviour, IBoard
 		if (isWin)
 		{
 			HintButton.interactable = false;
+			return;
 		}
 		if (hintCount <= 0)
 		{
@@ -262,12 +263,14 @@ public class Game : MonoBehaviour, IBoard
 					UpDateBestScore();
 					SetScore("Win! " + score.ToString());
 					isWin = true;
+					UpdateHint();
 				}
 				else if (IsTutorial && clearedPai == 6)
 				{
 					source.PlayOneShot(winSound, 1.0f);
 					SetScore("Win! ");
 					isWin = true;
+					UpdateHint();
 				}
 				else
 				{

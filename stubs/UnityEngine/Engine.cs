@@ -68,6 +68,21 @@ namespace UnityEngine
 				w = (float)(cx * cy * cz + sx * sy * sz)
 			};
 		}
+
+		/// <summary>
+		/// The angles in degrees that Euler turns back into this rotation.
+		/// </summary>
+		public Vector3 eulerAngles
+		{
+			get
+			{
+				double degrees = 180 / Math.PI;
+				return new Vector3(
+					(float)(Math.Asin(Math.Clamp(2 * (w * x - y * z), -1, 1)) * degrees),
+					(float)(Math.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y)) * degrees),
+					(float)(Math.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z)) * degrees));
+			}
+		}
 	}
 
 	public class Sprite : Object { }
