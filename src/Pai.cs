@@ -82,7 +82,7 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
             // The offset is spread evenly around zero, so shakeRange 20 gives an angle between -10
             // and +10.
             float rotAmt = (UnityEngine.Random.value * shakeRange) - (shakeRange / 2);
-            image.transform.eulerAngles = new Vector3(originalRotation.eulerAngles.x, originalRotation.eulerAngles.y, originalRotation.eulerAngles.z + rotAmt);
+            image.transform.eulerAngles = originalRotation.eulerAngles + new Vector3(0, 0, rotAmt);
 
             //Wait till the next frame
             yield return null;
