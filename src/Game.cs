@@ -622,13 +622,13 @@ public class Game : MonoBehaviour, IBoard
 	/// Slides the dragged tiles by whole cells in the drag direction. The move is only applied if
 	/// it opens a match; otherwise the failure sound plays.
 	/// </summary>
-	public void TestMove(List<Pai> pais, bool vorh, UnityEngine.Vector2 delta)
+	public void TestMove(List<Pai> pais, bool vertical, UnityEngine.Vector2 delta)
 	{
 		if (pais.Count == 0)
 		{
 			return;
 		}
-		if (vorh)
+		if (vertical)
 		{
 			// Rounds the drag to whole cells, with a quarter-cell bias away from zero. Example:
 			// UnitHeight 96 and delta 80 give (80 + 24) / 96 = 1.

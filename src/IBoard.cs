@@ -7,5 +7,5 @@ using UnityEngine;
 public interface IBoard {
     Pai[,] GetBoard();
     void SetSelection(int x, int y);
-    void TestMove(List<Pai> pais, bool vorh, Vector2 delta);
+    void TestMove(List<Pai> pais, bool vertical, Vector2 delta);
 }

@@ -120,7 +120,7 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
 
         Pai[,] board = motherboard.GetBoard();
         List<Pai> result = new List<Pai>();
-        if (vorh)
+        if (vertical)
         {
             // to right;
             for (int i = Y; i < board.GetLength(1); i++)
@@ -262,7 +262,7 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
             v.y = maxDeltaDown*-1;
         }
     }
-    bool vorh = true;
+    bool vertical = true;
     bool inDrag = false;
     public void OnBeginDrag(PointerEventData data)
     {
@@ -271,14 +271,14 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
 
         deltaValue = Vector2.zero;
         
-        // The axis is fixed by the first movement only. A mostly horizontal start sets vorh to
+        // The axis is fixed by the first movement only. A mostly horizontal start sets vertical to
         // false, and every tile in the line follows that axis until the drag ends.
         if (Math.Abs(data.delta.x) > Math.Abs(data.delta.y))
         {
-            vorh = false;
+            vertical = false;
         } else
         {
-            vorh = true;
+            vertical = true;
         }
         foreach(Pai pai in GetMatchedPai()) {
             
@@ -290,7 +290,7 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
     float timeCount;
     Vector3 GetMovingDelta() {
         Vector3 delta = deltaValue; // we don't want dragging along y axis for horizontal dragging or along x axis for vertical dragging.
-        if (vorh) {
+        if (vertical) {
             delta.x = 0;
         }
         else
@@ -329,7 +329,7 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
     {
         // The board gets the same clamped offset the tiles showed. It must run before EndDrag,
         // which moves the tiles back.
-        motherboard.TestMove(GetMatchedPai(), vorh, GetMovingDelta());
+        motherboard.TestMove(GetMatchedPai(), vertical, GetMovingDelta());
         foreach (Pai pai in GetMatchedPai())
         {
             pai.EndDrag();
