@@ -527,93 +527,93 @@ public class Game : MonoBehaviour, IBoard
 			return false;
 		}
 		int large;
-		bool flag;
+		bool pathClear;
 		int i;
 		if (x == x1)
 		{
 			large = GetLarge(y, y1);
-			flag = true;
+			pathClear = true;
 			for (i = GetSmall(y, y1); i <= large; i++)
 			{
 				if (board[x, i].GetPaiType() != 34)
 				{
-					flag = false;
+					pathClear = false;
 					break;
 				}
 			}
-			return flag;
+			return pathClear;
 		}
 		if (y == y1)
 		{
 			large = GetLarge(x, x1);
-			flag = true;
+			pathClear = true;
 			for (i = GetSmall(x, x1); i <= large; i++)
 			{
 				if (board[i, y].GetPaiType() != 34)
 				{
-					flag = false;
+					pathClear = false;
 					break;
 				}
 			}
-			return flag;
+			return pathClear;
 		}
-		int x2 = x;
-		int y2 = y1;
-		if (board[x2, y2].GetPaiType() == 34)
+		int cornerX = x;
+		int cornerY = y1;
+		if (board[cornerX, cornerY].GetPaiType() == 34)
 		{
-			bool flag2 = true;
-			int num4 = GetLarge(y, y1);
-			for (int j = GetSmall(y, y1); j <= num4; j++)
+			bool cornerPathClear = true;
+			int last = GetLarge(y, y1);
+			for (int j = GetSmall(y, y1); j <= last; j++)
 			{
 				if (board[x, j].GetPaiType() != 34)
 				{
-					flag2 = false;
+					cornerPathClear = false;
 					break;
 				}
 			}
-			if (!flag2)
+			if (!cornerPathClear)
 			{
-				return flag2;
+				return cornerPathClear;
 			}
-			num4 = GetLarge(x, x1);
-			for (int j = GetSmall(x, x1); j <= num4; j++)
+			last = GetLarge(x, x1);
+			for (int j = GetSmall(x, x1); j <= last; j++)
 			{
 				if (board[j, y1].GetPaiType() != 34)
 				{
-					flag2 = false;
+					cornerPathClear = false;
 					break;
 				}
 			}
-			return flag2;
+			return cornerPathClear;
 		}
-		x2 = x1;
-		y2 = y;
-		if (board[x2, y2].GetPaiType() == 34)
+		cornerX = x1;
+		cornerY = y;
+		if (board[cornerX, cornerY].GetPaiType() == 34)
 		{
-			bool flag3 = true;
-			int num5 = GetLarge(y, y1);
-			for (int k = GetSmall(y, y1); k <= num5; k++)
+			bool cornerPathClear = true;
+			int last = GetLarge(y, y1);
+			for (int k = GetSmall(y, y1); k <= last; k++)
 			{
 				if (board[x1, k].GetPaiType() != 34)
 				{
-					flag3 = false;
+					cornerPathClear = false;
 					break;
 				}
 			}
-			if (!flag3)
+			if (!cornerPathClear)
 			{
-				return flag3;
+				return cornerPathClear;
 			}
-			num5 = GetLarge(x, x1);
-			for (int k = GetSmall(x, x1); k <= num5; k++)
+			last = GetLarge(x, x1);
+			for (int k = GetSmall(x, x1); k <= last; k++)
 			{
 				if (board[k, y].GetPaiType() != 34)
 				{
-					flag3 = false;
+					cornerPathClear = false;
 					break;
 				}
 			}
-			return flag3;
+			return cornerPathClear;
 		}
 		return false;
 	}
