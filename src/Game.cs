@@ -260,7 +260,7 @@ public class Game : MonoBehaviour, IBoard
 				{
 					source.PlayOneShot(winSound, 1.0f);
 					StartCoroutine(Win());
-					UpDateBestScore();
+					UpdateBestScore();
 					SetScore("Win! " + score.ToString());
 					isWin = true;
 					UpdateHint();
@@ -316,10 +316,10 @@ public class Game : MonoBehaviour, IBoard
 		// no best score is stored yet.
 		if (width == 17)
 		{
-			int scoreEasyHigh = PlayerPrefs.GetInt(Game.BestHardScore, 99999);
-			if (scoreEasyHigh < 99999)
+			int scoreHardHigh = PlayerPrefs.GetInt(Game.BestHardScore, 99999);
+			if (scoreHardHigh < 99999)
 			{
-				ScoreText.text = scoreText + " / Best " + scoreEasyHigh.ToString();
+				ScoreText.text = scoreText + " / Best " + scoreHardHigh.ToString();
 				return;
 			}
 		}
@@ -335,12 +335,12 @@ public class Game : MonoBehaviour, IBoard
 		ScoreText.text = scoreText;
 	}
 
-	private void UpDateBestScore()
+	private void UpdateBestScore()
 	{
 		if (width == 17)
 		{
-			int scoreHigh = PlayerPrefs.GetInt(Game.BestHardScore, 99999);
-			if (score < scoreHigh)
+			int scoreHardHigh = PlayerPrefs.GetInt(Game.BestHardScore, 99999);
+			if (score < scoreHardHigh)
 			{
 				PlayerPrefs.SetInt(Game.BestHardScore, score);
 			}
