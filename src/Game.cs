@@ -421,8 +421,8 @@ public class Game : MonoBehaviour, IBoard
 		board = new Pai[width, height];
 		Canvas canvas = GetComponent<Canvas>();
 		// Centres the grid horizontally and places it 80 px below the top edge.
-		int row = (UnityEngine.Screen.width - width * UnitWidth) / 2;
-		int column = UnityEngine.Screen.height - height * UnitHeight - 80;
+		int originX = (UnityEngine.Screen.width - width * UnitWidth) / 2;
+		int originY = UnityEngine.Screen.height - height * UnitHeight - 80;
 		int type;
 		if (IsTutorial)
 		{
@@ -430,7 +430,7 @@ public class Game : MonoBehaviour, IBoard
 			{
 				for (int x = 0; x < width; x++)
 				{
-					Pai tempPai = Instantiate(pai, new Vector3(x * UnitWidth + row, y * UnitHeight + column, 0), Quaternion.identity) as Pai;
+					Pai tempPai = Instantiate(pai, new Vector3(x * UnitWidth + originX, y * UnitHeight + originY, 0), Quaternion.identity) as Pai;
 					tempPai.SetPaiType(tutorialMap[x, y]);
 					tempPai.X = x;
 					tempPai.Y = y;
@@ -446,7 +446,7 @@ public class Game : MonoBehaviour, IBoard
 			{
 				for (int x = 0; x < width; x++)
 				{
-					Pai tempPai = Instantiate(pai, new Vector3(x * UnitWidth + row, y * UnitHeight + column, 0), Quaternion.identity) as Pai;
+					Pai tempPai = Instantiate(pai, new Vector3(x * UnitWidth + originX, y * UnitHeight + originY, 0), Quaternion.identity) as Pai;
 					type = (x + y * width) / 4;
 					tempPai.SetPaiType(type);
 					tempPai.X = x;
