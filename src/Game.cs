@@ -693,13 +693,13 @@ public class Game : MonoBehaviour, IBoard
 				// face each other across them in their current row or column.
 				for (int i = numberOfPai - 1; (i >= numberOfPai - Math.Abs(row)) && (i >= 0); i--)
 				{
-					int firstLeft = -1;
-					int firstRight = -1;
+					int firstAfter = -1;
+					int firstBefore = -1;
 					for (int x = pais[i].X + 1; x < width; x++)
 					{
 						if (board[x, pais[i].Y].GetPaiType() < 34)
 						{
-							firstLeft = board[x, pais[i].Y].GetPaiType();
+							firstAfter = board[x, pais[i].Y].GetPaiType();
 							break;
 						}
 					}
@@ -707,11 +707,11 @@ public class Game : MonoBehaviour, IBoard
 					{
 						if (board[x, pais[i].Y].GetPaiType() < 34)
 						{
-							firstRight = board[x, pais[i].Y].GetPaiType();
+							firstBefore = board[x, pais[i].Y].GetPaiType();
 							break;
 						}
 					}
-					if ((firstLeft != -1) && (firstLeft == firstRight))
+					if ((firstAfter != -1) && (firstAfter == firstBefore))
 					{
 						isFind = true;
 						break;
@@ -799,13 +799,13 @@ public class Game : MonoBehaviour, IBoard
 				int numberOfPai = pais.Count;
 				for (int i = numberOfPai - 1; (i >= numberOfPai - Math.Abs(column)) && (i >= 0); i--)
 				{
-					int firstLeft = -1;
-					int firstRight = -1;
+					int firstAfter = -1;
+					int firstBefore = -1;
 					for (int y = pais[i].Y + 1; y < height; y++)
 					{
 						if (board[pais[i].X, y].GetPaiType() < 34)
 						{
-							firstLeft = board[pais[i].X, y].GetPaiType();
+							firstAfter = board[pais[i].X, y].GetPaiType();
 							break;
 						}
 					}
@@ -813,11 +813,11 @@ public class Game : MonoBehaviour, IBoard
 					{
 						if (board[pais[i].X, y].GetPaiType() < 34)
 						{
-							firstRight = board[pais[i].X, y].GetPaiType();
+							firstBefore = board[pais[i].X, y].GetPaiType();
 							break;
 						}
 					}
-					if ((firstLeft != -1) && (firstLeft == firstRight))
+					if ((firstAfter != -1) && (firstAfter == firstBefore))
 					{
 						isFind = true;
 						break;
