@@ -68,10 +68,10 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
     public float shakeRange = 20;
 
     public void ShakePai() {
-        StartCoroutine(EnemyShake());
+        StartCoroutine(ShakeImage());
     }
 
-    IEnumerator EnemyShake()
+    IEnumerator ShakeImage()
     {
         float elapsed = 0.0f;
         Quaternion originalRotation = image.transform.rotation;
