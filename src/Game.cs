@@ -91,9 +91,8 @@ public class Game : MonoBehaviour, IBoard
 
 	public void NotifyDiedGame()
 	{
-		Sprite sprite = null;
 		ModalPanel.MessageBox(
-			sprite,
+			null,
 			"Exit or Resuffle",
 			"No valid move, choose Yes to reshuffle and No to Exit",
 			() => { reshuffle(); diedGame(); },
@@ -190,7 +189,7 @@ public class Game : MonoBehaviour, IBoard
 				break;
 			}
 			Pai temp = board[WinLayout[pointer, 0] + WinOffsetX, WinLayout[pointer, 1] + WinOffsetY];
-			if ((temp.GetPaiType() != 31))
+			if (temp.GetPaiType() != 31)
 			{
 				temp.SetPaiType(31);
 			}
@@ -208,7 +207,7 @@ public class Game : MonoBehaviour, IBoard
 				break;
 			}
 			Pai temp = board[WinLayout[pointer, 0] + WinOffsetX, WinLayout[pointer, 1] + WinOffsetY];
-			if ((temp.GetPaiType() != 34))
+			if (temp.GetPaiType() != 34)
 			{
 				temp.SetPaiType(34);
 			}
@@ -382,8 +381,7 @@ public class Game : MonoBehaviour, IBoard
 			for (int y = 0; y < height; y++)
 			{
 				// Row-major index, the same layout Start uses.
-				rnd = y * width + x;
-				int type = tempShuffle[rnd] / 4;
+				int type = tempShuffle[y * width + x] / 4;
 				board[x, y].SetPaiType(type);
 			}
 		}
@@ -430,7 +428,7 @@ public class Game : MonoBehaviour, IBoard
 			{
 				for (int x = 0; x < width; x++)
 				{
-					Pai tempPai = Instantiate(pai, new Vector3(x * UnitWidth + originX, y * UnitHeight + originY, 0), Quaternion.identity) as Pai;
+					Pai tempPai = Instantiate(pai, new Vector3(x * UnitWidth + originX, y * UnitHeight + originY, 0), Quaternion.identity);
 					tempPai.SetPaiType(tutorialMap[x, y]);
 					tempPai.X = x;
 					tempPai.Y = y;
@@ -446,7 +444,7 @@ public class Game : MonoBehaviour, IBoard
 			{
 				for (int x = 0; x < width; x++)
 				{
-					Pai tempPai = Instantiate(pai, new Vector3(x * UnitWidth + originX, y * UnitHeight + originY, 0), Quaternion.identity) as Pai;
+					Pai tempPai = Instantiate(pai, new Vector3(x * UnitWidth + originX, y * UnitHeight + originY, 0), Quaternion.identity);
 					type = (x + y * width) / 4;
 					tempPai.SetPaiType(type);
 					tempPai.X = x;

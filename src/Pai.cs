@@ -42,8 +42,7 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
     }
     public void SetPaiType(int index) {
         if (image == null) {
-            Image[] im = imageObject.GetComponents<Image>();
-            image = im[0];
+            image = imageObject.GetComponents<Image>()[0];
         }
         // An out-of-range index leaves the type and sprite unchanged, but the sibling order below
         // is still applied.
