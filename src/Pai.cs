@@ -112,10 +112,10 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
         deltaValue = Vector2.zero;
     }
 
-    List<Pai> matchedPais = null;
+    List<Pai> draggedPais = null;
     // even when the number of back pais changes, it has no effect on current drag.
-    List<Pai> GetMatchedPai() {
-        if (matchedPais != null) return matchedPais;
+    List<Pai> GetDraggedPais() {
+        if (draggedPais != null) return draggedPais;
 
         Pai[,] board = motherboard.GetBoard();
         List<Pai> result = new List<Pai>();
@@ -147,7 +147,7 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
                 result.Add(board[i, Y]);
             }
         }
-        matchedPais = result;
+        draggedPais = result;
         return result;
     }
 
@@ -279,7 +279,7 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
         {
             vertical = true;
         }
-        foreach(Pai pai in GetMatchedPai()) {
+        foreach(Pai pai in GetDraggedPais()) {
             
             pai.BeginDrag();
 
@@ -316,7 +316,7 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
             }
         }
         Vector3 delta = GetMovingDelta();
-        foreach (Pai pai in GetMatchedPai()) {
+        foreach (Pai pai in GetDraggedPais()) {
             
             pai.Drag(delta);
         }
@@ -328,15 +328,15 @@ public class Pai : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandl
     {
         // The board gets the same clamped offset the tiles showed. It must run before EndDrag,
         // which moves the tiles back.
-        motherboard.TestMove(GetMatchedPai(), vertical, GetMovingDelta());
-        foreach (Pai pai in GetMatchedPai())
+        motherboard.TestMove(GetDraggedPais(), vertical, GetMovingDelta());
+        foreach (Pai pai in GetDraggedPais())
         {
             pai.EndDrag();
         }
         
         // Clearing the cache and limits makes the next drag rescan the board, which may have
         // changed.
-        matchedPais = null;
+        draggedPais = null;
         clearMaxDelta();
         inDrag = false;
     }
